@@ -83,6 +83,7 @@ namespace Editor
 			// controller, so no reference is stored here.
 			IntelisenceCore intelisenceSystem =
 				new IntelisenceCore(IntelisenceDictionary, pythonTextBoxController, helpController, intelisenceController, Engine, TextOutput, PythonParser);
+			pythonTextBoxController.Initialize();
 		}
 	}
 }

@@ -3,7 +3,6 @@ using System.IO;
 using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
-using IronPython.Compiler;
 using IronPython.Hosting;
 using IronPython.Runtime;
 using IronPython.Runtime.Calls;

@@ -43,9 +43,8 @@ namespace Editor.Parser
                     // The last reused token is dropped and lexed again, since the edit may have
                     // extended it.
                     prevTokenCollection.RemoveAt(prevTokenCollection.Count - 1);
-                    // Every occurrence of the reused text is removed, not only the leading one, so
-                    // a repeat later in the text is removed as well.
-                    lastText = text.Replace(prevTokenCollection.GetOriginalText(), "");
+                    // Only the text after the reused start is lexed again.
+                    lastText = text.Substring(prevTokenCollection.GetLength());
                 }
                 else
                 {
