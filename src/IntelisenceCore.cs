@@ -238,6 +238,8 @@ namespace Editor
 						{
 							e.Handled = true;
 							this.disableKeyProc = true;
+							this._pickList = this._dictionary.GetChild(this._result);
+							this._intelisenceController.SetList(this.PickUpList);
 							this.IsFormVisible = true;
 						}
 						break;

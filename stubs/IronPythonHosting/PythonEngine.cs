@@ -50,7 +50,10 @@ namespace IronPython.Hosting {
         /// Runs one interactive statement, echoing an expression's value.
         /// </summary>
         public void ExecuteToConsole(string text) {
-            Run(text, SourceCodeKind.InteractiveCode);
+            // A line with no statement runs nothing, as at the Python prompt.
+            if (_engine.CreateScriptSourceFromString(text, SourceCodeKind.InteractiveCode).GetCodeProperties() != ScriptCodeParseResult.Empty) {
+                Run(text, SourceCodeKind.InteractiveCode);
+            }
         }
 
         public void Execute(string text) {
