@@ -1,3 +1,4 @@
+using System;
 using System.Text.RegularExpressions;
 
 namespace Editor.Parser.IronPythonParser {
@@ -66,7 +67,7 @@ namespace Editor.Parser.IronPythonParser {
                 Match match = _tokenRegex.Match(text, index);
                 foreach (string name in _tokenRegex.GetGroupNames()) {
                     if (name != "0" && match.Groups[name].Success) {
-                        tokens.Add(new PyToken(match.Value, (TokenType)System.Enum.Parse(typeof(TokenType), name)));
+                        tokens.Add(new PyToken(match.Value, (TokenType)Enum.Parse(typeof(TokenType), name)));
                         break;
                     }
                 }

@@ -26,7 +26,6 @@ namespace Editor.Parser.IronPythonParser {
             }
 
             PyToken first = Next();
-            PyExpression expression;
             switch (first.Type) {
                 case TokenType.parenOpen:
                 case TokenType.bracketOpen:
@@ -48,7 +47,7 @@ namespace Editor.Parser.IronPythonParser {
                 default:
                     throw new ParseErrorException("An expression cannot start with " + first.Text);
             }
-            expression = new PyExpression(ExpressionType.Atom, GetText(), null, null);
+            PyExpression expression = new PyExpression(ExpressionType.Atom, GetText(), null, null);
 
             while (_position < _tokens.Count) {
                 PyToken token = Next();
