@@ -60,7 +60,7 @@ namespace Example {
     /// </summary>
     class HelpLabel : Label, IHelpWindow {
         public void SetText(HelpContentCollection helps) {
-            Text = string.Join("\r\n", helps);
+            Text = string.Join("\r\n", helps.ConvertAll(help => help.ToString().TrimEnd()));
         }
 
         public void SetVisible(bool isVisible) {

@@ -12,6 +12,8 @@ namespace Editor {
         readonly ITextOutout _output;
         readonly CommandListHistory _history = new CommandListHistory();
         CommandListHistoryIterator _iterator;
+        // Whether Up or Down has shown a command since the last one was run.
+        bool _recalled;
         Keys _lastKey;
 
         internal event EventHandler<TextChangedEventArgs> TextChanged;
@@ -49,14 +51,16 @@ namespace Editor {
                 return;
             }
             if (e.KeyCode == Keys.Up) {
+                if (_recalled) {
+                    _iterator.Decrement();
+                }
                 ShowHistory(_iterator.GetValue());
-                _iterator.Decrement();
-                e.Handled = true;
+                e.Handled = _recalled = true;
             }
             else if (e.KeyCode == Keys.Down) {
                 _iterator.Increment();
                 ShowHistory(_iterator.GetValue());
-                e.Handled = true;
+                e.Handled = _recalled = true;
             }
         }
 
@@ -103,6 +107,7 @@ namespace Editor {
         internal void SetCommandHistory(string text) {
             _history.Add(text);
             _iterator = _history.GetEndIterator();
+            _recalled = false;
         }
     }
 }

@@ -53,15 +53,18 @@ namespace Editor.Tests {
             console.Box.Down(Keys.Up);
             Assert.Equal("", console.Box.Text);
             console.Box.Run("x = 1");
-            console.Box.Run("z = 2");
+            console.Box.Run("y = 2");
+            console.Box.Run("z = 3");
 
             Assert.True(console.Box.Down(Keys.Up).Handled);
-            Assert.Equal("z = 2", console.Box.Text);
+            Assert.Equal("z = 3", console.Box.Text);
             Assert.Equal(5, console.Box.Caret);
             console.Box.Down(Keys.Up);
-            Assert.Equal("x = 1", console.Box.Text);
+            Assert.Equal("y = 2", console.Box.Text);
             console.Box.Down(Keys.Down);
-            Assert.Equal("z = 2", console.Box.Text);
+            Assert.Equal("z = 3", console.Box.Text);
+            console.Box.Down(Keys.Up);
+            Assert.Equal("y = 2", console.Box.Text);
         }
 
         [Fact]
