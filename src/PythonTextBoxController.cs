@@ -55,12 +55,14 @@ namespace Editor {
                     _iterator.Decrement();
                 }
                 ShowHistory(_iterator.GetValue());
-                e.Handled = _recalled = true;
+                e.Handled = true;
+                _recalled = true;
             }
             else if (e.KeyCode == Keys.Down) {
                 _iterator.Increment();
                 ShowHistory(_iterator.GetValue());
-                e.Handled = _recalled = true;
+                e.Handled = true;
+                _recalled = true;
             }
         }
 
