@@ -103,7 +103,7 @@ namespace Editor
 			{
 				this._selectedIndex = 0;
 			}
-			else if (this._selectedIndex >= this._list.Length)
+			if (this._selectedIndex >= this._list.Length)
 			{
 				this._selectedIndex = this._list.Length - 1;
 			}

@@ -37,6 +37,10 @@ namespace Editor.Tests {
             Assert.Equal("print(System.Console, 1)", result.Text);
             Assert.Equal("pri", parser.Parse("pri", 3, null).GetWord());
             Assert.Contains("print", dictionary.GetChild(parser.Parse("pri", 3, null)));
+            Assert.Equal(new[] { "a[0]", "b[1]" }, ((ParseResult)parser.Parse("a[0].b[1].", 10, null)).GetPickUpTokens());
+            engine.Execute("n = None");
+            Assert.Empty(dictionary.GetChild(parser.Parse("n.", 2, null)));
+            Assert.Empty(dictionary.GetHelp(parser.Parse("n.f(", 4, null)));
         }
     }
 }

@@ -81,6 +81,8 @@ namespace Editor.Tests {
             Assert.Equal("a.Consolex.b", text);
             Replace("a.Cxn.b", 3, "Console", out text);
             Assert.Equal("a.Console.b", text);
+            Replace("f(Sys)", 5, "System", out text);
+            Assert.Equal("f(System)", text);
         }
 
         [Fact]

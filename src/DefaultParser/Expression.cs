@@ -30,7 +30,7 @@ namespace Editor.DefaultParser
             // outward.
             while (r4.IsMatch(str)) { str = r4.Replace(str, match => String.Format("{0}{1}{2}", "《", new string('p', match.Length - 2), "》")); }
 
-            var r5 = new Regex(@"\[[^\)]+\]");
+            var r5 = new Regex(@"\[[^\[\]]+\]");
             while (r5.IsMatch(str)) { str = r5.Replace(str, match => String.Format("{0}{1}{2}", "【", new string('P', match.Length - 2), "】")); }
 
             int startIndex = 0;

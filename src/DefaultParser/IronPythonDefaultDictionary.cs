@@ -164,8 +164,12 @@ namespace Editor.DefaultParser
 						isSuccess = false;
 						break;
 					}
-					// An evaluation that gives None would throw here, since GetType needs an
-					// object.
+					// None has no type to follow, so the lookup fails.
+					if (answer == null)
+					{
+						isSuccess = false;
+						break;
+					}
 					System.Type answerType = answer.GetType();
 
 					#region 失敗

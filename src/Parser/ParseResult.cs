@@ -116,9 +116,13 @@ namespace Editor.Parser {
 				
 			}
 			else if (index == 0) {
-				// Cursor at the token start: replace if the selection extends that token,
-				// otherwise insert before it.
-				if (selectedItem.StartsWith(nonNullToken.Text)) {
+				PyToken lastToken = _tokens.GetTokenAt(_curosrIndex - 1);
+				// Cursor at the token start: a partial word just before it is replaced; otherwise
+				// replace if the selection extends that token, or insert before it.
+				if (lastToken != null && lastToken.Type == TokenType.identifier) {
+					_tokens[_tokens.IndexOf(lastToken)] = token;
+				}
+				else if (selectedItem.StartsWith(nonNullToken.Text)) {
                     var i = _tokens.IndexOf(nonNullToken);
 					_tokens[i] = token;
 				}
