@@ -146,9 +146,7 @@ namespace Editor
 
 		#region operatorList
 		/// <summary>
-		/// Kept as int values because Array.IndexOf compares the boxed char key against these, and
-		/// a char never equals a boxed int; only the list's elements and the key's type together
-		/// decide the match.
+		/// Kept as int values; Array.IndexOf compares the typed char against them by its code.
 		/// </summary>
 		readonly private int[] _operatorList = new int[] { 
 			'(',

@@ -81,7 +81,7 @@ namespace Editor.DefaultParser
 
         private static bool IsSymbol(char p)
         {
-            return Array.IndexOf(_operatorList, (Int32)p) >= 0;
+            return Array.IndexOf(_operatorList, p) >= 0;
         }
 
         internal int Count
@@ -99,7 +99,7 @@ namespace Editor.DefaultParser
 
         List<ILexical> _list = new List<ILexical>();
 
-        private static int[] _operatorList = new int[] { 40, 41, 91, 93, 123, 125, 64, 44, 58, 46, 96, 61, 59, 43, 45, 42, 47, 37, 38, 124, 94, 62, 60, 39, 34, 35, 92, 36, 63 };
+        private static int[] _operatorList = new int[] { '(', ')', '[', ']', '{', '}', '@', ',', ':', '.', '`', '=', ';', '+', '-', '*', '/', '%', '&', '|', '^', '>', '<', '\'', '"', '#', '\\', '$', '?' };
 
         #region ILexical メンバ
 
