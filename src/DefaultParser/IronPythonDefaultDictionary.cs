@@ -74,12 +74,12 @@ namespace Editor.DefaultParser
 			List<MemberInfo> memberInfoList = GetMembersInfoList(dotNetType, bindingFlags);
 
 			List<string> memberNameList = new List<string>();
-			foreach (MemberInfo memberName in memberInfoList)
+			foreach (MemberInfo memberInfo in memberInfoList)
 			{
 				// Overloads share one name, so each name is added once.
-				if (memberNameList.Contains(memberName.Name) == false)
+				if (memberNameList.Contains(memberInfo.Name) == false)
 				{
-					memberNameList.Add(memberName.Name);
+					memberNameList.Add(memberInfo.Name);
 				}
 			}
 

@@ -100,9 +100,9 @@ namespace Editor.Parser {
 				return _tokens.GetLength();
 			}
 			int index;
-			PyToken nonNullToken = _tokens.GetTokenAt(_curosrIndex, out index);
+			PyToken cursorToken = _tokens.GetTokenAt(_curosrIndex, out index);
 			// No token under the cursor, so the cursor is at the end of the text.
-			if(nonNullToken==null){
+			if(cursorToken==null){
 				PyToken lastToken = _tokens.GetTokenAt(_curosrIndex - 1, out index);
 
 				// A partial word typed at the end is replaced; otherwise the selection is
@@ -122,18 +122,18 @@ namespace Editor.Parser {
 				if (lastToken != null && lastToken.Type == TokenType.identifier) {
 					_tokens[_tokens.IndexOf(lastToken)] = token;
 				}
-				else if (selectedItem.StartsWith(nonNullToken.Text)) {
-                    var i = _tokens.IndexOf(nonNullToken);
+				else if (selectedItem.StartsWith(cursorToken.Text)) {
+                    var i = _tokens.IndexOf(cursorToken);
 					_tokens[i] = token;
 				}
 				else {
-					var i = _tokens.IndexOf(nonNullToken);
+					var i = _tokens.IndexOf(cursorToken);
 					_tokens.Insert(i, token);
 				}
 			}
 			else {
 
-				int i = _tokens.IndexOf(nonNullToken);
+				int i = _tokens.IndexOf(cursorToken);
 				_tokens[i] = token;
 			}
 			// Returns the new text length, which the caller uses as the cursor index.
