@@ -114,7 +114,7 @@ namespace Editor
 		}
 
 		private int _selectedIndex = -1;
-		private System.Drawing.Point _location = new System.Drawing.Point();
+		private Point _location = new Point();
 		private string[] _list = new String[0];
 
 		internal void UpdatePosition(Point parentWindowScreenPosition)

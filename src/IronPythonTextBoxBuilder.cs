@@ -81,8 +81,7 @@ namespace Editor
 
 			// The core is kept alive only by the event handlers it puts on the text box
 			// controller, so no reference is stored here.
-			IntelisenceCore intelisenceSystem =
-				new IntelisenceCore(IntelisenceDictionary, pythonTextBoxController, helpController, intelisenceController, Engine, TextOutput, PythonParser);
+			new IntelisenceCore(IntelisenceDictionary, pythonTextBoxController, helpController, intelisenceController, Engine, TextOutput, PythonParser);
 			pythonTextBoxController.Initialize();
 		}
 	}
